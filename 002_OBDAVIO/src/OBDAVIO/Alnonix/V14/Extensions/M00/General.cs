@@ -1,0 +1,19 @@
+using System;
+using System.Data.SqlClient;
+using System.Reflection;
+using Microsoft.Dynamics.GP.eConnect;
+
+namespace OBDAVIO.Alnonix.V14.Extensions.M00
+{
+    public class General
+    {
+        public string GP_GetVersionNo()
+        {
+            var entryAssembly = Assembly.GetEntryAssembly();
+            var assemblyName = entryAssembly.GetName();
+            var version = assemblyName.Version;
+
+            return version.ToString();
+        }
+    }
+}
