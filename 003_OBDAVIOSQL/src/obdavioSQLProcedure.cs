@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Data;
 using System.Data.SqlClient;
+using System.Text.RegularExpressions;
 
 namespace OBDAVIO.SQL
 {
@@ -377,6 +378,25 @@ namespace OBDAVIO.SQL
                         Command.Connection.Close();
                 }
             }
+        }
+
+        #endregion
+
+        #region SplitByGO
+
+        /// <summary>
+        /// Splits a T-SQL script into its batches at the lines that hold only the word GO
+        /// </summary>
+        /// <param name="Script">T-SQL script</param>
+        /// <returns>The batches, empty ones left out; null when the script holds none</returns>
+        public static string[] SplitByGO(string Script)
+        {
+            string[] Batches = Regex.Split(Script ?? "", @"^[ \t]*GO[ \t]*\r?$", RegexOptions.Multiline | RegexOptions.IgnoreCase)
+                .Select(Batch => Batch.Trim())
+                .Where(Batch => Batch.Length > 0)
+                .ToArray();
+
+            return (Batches.Length == 0) ? null : Batches;
         }
 
         #endregion
