@@ -7,8 +7,6 @@ namespace OBDAVIO.Alnonix.V14.Extensions
     using System.Data;
     using System.Data.SqlClient;
 
-    using OBDAVIO.MGP18.Globals;
-    using OBDAVIO.MGP18.Strings;
 
     #endregion
 

@@ -4,8 +4,6 @@ using System.Data.SqlClient;
 using System.Runtime.InteropServices;
 
 using OBDAVIO.SQL;
-using OBDAVIO.MGP18.Globals;
-using OBDAVIO.MGP18.Strings;
 
 using Microsoft.Dynamics.GP.eConnect;
 using Microsoft.Dynamics.GP.eConnect.Serialization;

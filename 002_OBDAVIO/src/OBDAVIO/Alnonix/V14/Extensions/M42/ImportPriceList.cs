@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 
-using OBDAVIO.MGP18.Globals;
-using OBDAVIO.MGP18.Strings;
 
 using Excel = Microsoft.Office.Interop.Excel;
 
@@ -70,6 +68,42 @@ namespace OBDAVIO.Alnonix.V14.Extensions.M42
         #endregion
 
         #region "External functions"
+
+        public bool GP_ImportPriceLists(string pFileName)
+        {
+            bool lvReturn = false;
+            try
+            {
+                Globals.Error = "";
+                _itemPriceLines = new List<ItemPriceLine>();
+                ColumnNames = new List<string>();
+                Columns = new List<int>();
+
+                _excelApp = new Excel.Application();
+                _excelWorkBook = _excelApp.Workbooks.Open(pFileName);
+                _excelWorkSheet = (Excel.Worksheet)_excelWorkBook.Worksheets[1];
+                _excelRange = _excelWorkSheet.UsedRange;
+
+                ValidateExcelWorkSheet();
+                BuildItemPriceLineCollection();
+                lvReturn = true;
+            }
+            catch (Exception ex)
+            {
+                Globals.Error = Globals.GetError(ex);
+            }
+            finally
+            {
+                if (_excelWorkBook != null) _excelWorkBook.Close(false);
+                if (_excelApp != null) _excelApp.Quit();
+
+                Globals.ReleaseObject(_excelRange);
+                Globals.ReleaseObject(_excelWorkSheet);
+                Globals.ReleaseObject(_excelWorkBook);
+                Globals.ReleaseObject(_excelApp);
+            }
+            return lvReturn;
+        }
 
         public int GP_NumberOfItemPriceLines()
         {
