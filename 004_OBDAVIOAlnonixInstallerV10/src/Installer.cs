@@ -165,8 +165,15 @@ namespace OBDAVIO.AlnonixInstaller.V10
             {
                 EventLog oEventLog = new EventLog("AlmeNix");
 
-                oEventLog.MaximumKilobytes = 10240;
-                oEventLog.ModifyOverflowPolicy(OverflowAction.OverwriteAsNeeded, 7);
+                try
+                {
+                    oEventLog.MaximumKilobytes = 10240;
+                    oEventLog.ModifyOverflowPolicy(OverflowAction.OverwriteAsNeeded, 7);
+                }
+                catch (NotSupportedException e)
+                {
+                    // Mono's event logs have no size or overflow policy
+                }
                 try
                 {
                     oEventLog.Clear();
