@@ -29,8 +29,7 @@ namespace OBDAVIO.Tests
             RegistryKey Sources = Registry.LocalMachine.CreateSubKey(DataSources);
             Sources.SetValue("OBDAVIO Test GP", "SQL Server");
             Sources.SetValue("OBDAVIO Test Text", "Text Driver");
-            RegistryKey Alnonix = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Trinity\Alnonix");
-            Alnonix.DeleteValue("Terms", false);
+            DeleteTermsRead();
             try
             {
                 using (frmInstaller Window = new frmInstaller())
@@ -53,7 +52,17 @@ namespace OBDAVIO.Tests
             {
                 Sources.DeleteValue("OBDAVIO Test GP", false);
                 Sources.DeleteValue("OBDAVIO Test Text", false);
+                Sources.Close();
+                DeleteTermsRead();
+            }
+        }
+
+        private static void DeleteTermsRead()
+        {
+            using (RegistryKey Alnonix = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Trinity\Alnonix"))
+            {
                 Alnonix.DeleteValue("Terms", false);
+                Alnonix.Flush();
             }
         }
 
