@@ -73,16 +73,6 @@ namespace Microsoft.SqlServer.Management.Smo
                 }
             }
         }
-
-        internal void ExecuteNonQuery(string SqlCommand)
-        {
-            SqlConnection Connection = _server.ConnectionContext.Connection;
-            Connection.ChangeDatabase(_name);
-            using (SqlCommand Command = new SqlCommand(SqlCommand, Connection))
-            {
-                Command.ExecuteNonQuery();
-            }
-        }
     }
 
     public class TableCollection
@@ -151,8 +141,8 @@ namespace Microsoft.SqlServer.Management.Smo
         {
             foreach (Column Added in Columns.ToCreate())
             {
-                Database.ExecuteNonQuery(String.Format("alter table {0} add {1} {2} {3}", Server.Quote(Name), Server.Quote(Added.Name),
-                    Added.DataType.SqlText, Added.Nullable ? "null" : "not null"));
+                Database.ExecuteWithResults(String.Format("alter table {0} add {1} {2} {3}", Server.Quote(Name), Server.Quote(Added.Name),
+                    Added.DataType.SqlText, Added.Nullable ? "null" : "not null")).Dispose();
                 Added.Created = true;
             }
         }
