@@ -44,7 +44,7 @@ namespace OBDAVIO.AlnonixInstaller.V10
         internal static int RegistrationNumberOfUsers = 0;
 
         internal static string[] EncryptedRegistrationKeys = new String[] { "", "", "", "", "" };
-        internal static string[] DecryptedRegistrationKeys = new String[] { "", "", "", "", "" };
+        internal static string[] DecryptedRegistrationKeys = new String[5];
 
         internal static bool NewInstallToSelectedCompany = false;
 

@@ -17,6 +17,7 @@ namespace OBDAVIO.AlnonixInstaller.V10
     {
         private Stack<Panel> _previousSteps = new Stack<Panel>();
         private Panel _currentStep = null;
+        private Panel _stepBeforeWork = null;
         private Panel _stepAfterWork = null;
         private bool _settingModules = false;
         private int _modulesCompleted = 0;
@@ -236,17 +237,17 @@ namespace OBDAVIO.AlnonixInstaller.V10
             }
             string Company = Installer.InstallToCompany;
 
-            if (!Installer.HasSomethingChangedThatNeedsUpdating())
+            if (!Installer.NewInstallToSelectedCompany && !Installer.HasSomethingChangedThatNeedsUpdating())
             {
                 if (Ask(String.Format("Nothing has changed. Recreate the Alnonix procedures, triggers and ZDPs of {0}?", Company)))
                 {
-                    RunWork(delegate { Installer.DropAllProcedures(); Installer.CreateZDPsTriggerProcs(); }, pnlCompany);
+                    RunWork(delegate { Installer.DropAllProcedures(); Installer.CreateZDPsTriggerProcs(); DataAccess.BindAndGrant(DataAccess.SystemDB); DataAccess.BindAndGrant(Company); }, pnlCompany);
                 }
                 return;
             }
 
             // Something changed, so with every module off some were on
-            if (Array.TrueForAll(Installer.AlnonixModules, Module => !Module.FinallyOn))
+            if (!Installer.NewInstallToSelectedCompany && Array.TrueForAll(Installer.AlnonixModules, Module => !Module.FinallyOn))
             {
                 if (Ask(String.Format("Every module is off. Remove Alnonix from {0}?", Company)))
                 {
@@ -277,12 +278,11 @@ namespace OBDAVIO.AlnonixInstaller.V10
         #region Progress
 
         /// <summary>
-        /// Runs the work off the UI thread on the progress step, then shows the step after it
+        /// Runs the work off the UI thread on the progress step, then shows the step after it, or the step it started from when it failed
         /// </summary>
         private void RunWork(MethodInvoker Work, Panel StepAfterWork)
         {
-            if (StepAfterWork != _currentStep)
-                _previousSteps.Push(_currentStep);
+            _stepBeforeWork = _currentStep;
             _stepAfterWork = StepAfterWork;
 
             _modulesCompleted = 0;
@@ -311,9 +311,12 @@ namespace OBDAVIO.AlnonixInstaller.V10
             else
                 MessageBox.Show("Done.", Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
 
-            ShowStep(_stepAfterWork);
+            ShowStep(_stepBeforeWork);
+            if (e.Error == null && !Installer.ErrorEncountered && _stepAfterWork != _stepBeforeWork)
+                GoTo(_stepAfterWork);
             try
             {
+                Installer.GetVersions(Installer.InstallVersion);
                 if (cboCompany.SelectedIndex >= 0)
                     SelectCompany();
                 else
