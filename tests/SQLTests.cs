@@ -57,6 +57,7 @@ namespace OBDAVIO.Tests
             Assert.Equal("varchar(31)", new obdavioSQLSMOColumnInfo("ITEMNMBR", "char", 0, 0, 31).FormattedType);
             Assert.Equal("numeric(19,5)", new obdavioSQLSMOColumnInfo("UNITPRCE", "numeric", 19, 5, 0).FormattedType);
             Assert.Equal("", new obdavioSQLSMOColumnInfo("NOTE", "text", 0, 0, 0).FormattedType);
+            Assert.Throws<NotSupportedException>(() => new obdavioSQLSMOColumnInfo("FLAG", "bit", 0, 0, 0).CreateColumnOnTable(NoServer, "TWO", "IV00101"));
         }
     }
 }

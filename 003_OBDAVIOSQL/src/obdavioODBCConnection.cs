@@ -53,7 +53,10 @@ namespace OBDAVIO.SQL
                 return null;
 
             if (regKey.ValueCount == 0)
+            {
+                regKey.Close();
                 return null;
+            }
 
             string[] regEntries = regKey.GetValueNames();
             System.Collections.ArrayList arrODBCSources = new System.Collections.ArrayList();
@@ -66,6 +69,7 @@ namespace OBDAVIO.SQL
                     arrODBCSources.Add(regEntries[i].ToString());
                 }
             }
+            regKey.Close();
 
             //--- If there are no items in the array then there are no ODBC sources available
             if (arrODBCSources.Count == 0)

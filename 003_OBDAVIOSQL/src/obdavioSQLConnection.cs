@@ -45,9 +45,9 @@ namespace OBDAVIO.SQL
             StringBuilder sb = new StringBuilder();
 
             sb.Append(String.Format("Data Source={0}; User={1}", Server, User));
-            if (Password.Trim().Length > 0)
+            if (Password != null && Password.Trim().Length > 0)
                 sb.Append(String.Format("; Password={0}", Password));
-            if (InitialCatalog.Trim().Length > 0)
+            if (InitialCatalog != null && InitialCatalog.Trim().Length > 0)
                 sb.Append(String.Format("; Initial Catalog={0}", InitialCatalog));
 
             return sb.ToString();

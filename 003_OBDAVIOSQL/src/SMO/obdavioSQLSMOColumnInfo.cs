@@ -206,6 +206,8 @@ namespace OBDAVIO.SQL.SMO
                 case "smallint":
                     col = new Microsoft.SqlServer.Management.Smo.Column(Table, ColumnName, DataType.SmallInt);
                     break;
+                default:
+                    throw new NotSupportedException(String.Format("CreateColumnOnTable: columns of type {0} can't be created", Type));
             }
 
             //set the IsNullable property

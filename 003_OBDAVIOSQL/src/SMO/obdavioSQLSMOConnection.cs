@@ -13,11 +13,9 @@ namespace OBDAVIO.SQL.SMO
         /// <returns></returns>
         public static Server ConnectToSQLServer(string ConnectionString)
         {
-            using (SqlConnection sqlConn = new SqlConnection(ConnectionString))
-            {
-                ServerConnection svrConn = new ServerConnection(sqlConn);
-                return new Server(svrConn);
-            }
+            SqlConnection sqlConn = new SqlConnection(ConnectionString);
+            ServerConnection svrConn = new ServerConnection(sqlConn);
+            return new Server(svrConn);
         }
     }
 }

@@ -20,7 +20,7 @@ namespace OBDAVIO.SQL.SMO
             Server server = obdavioSQLSMOConnection.ConnectToSQLServer(ConnectionString);
             try
             {
-                if (server.Databases[Database].Tables[TableName].Columns.Contains(Column))
+                if (server.Databases[Database] != null && server.Databases[Database].Tables[TableName] != null && server.Databases[Database].Tables[TableName].Columns.Contains(Column))
                 {
                     return new obdavioSQLSMOColumnInfo(ConnectionString, Database, TableName, Column);
                 }
