@@ -59,6 +59,7 @@ namespace OBDAVIO.Tests
 
             Assert.False(Import.GP_SOPImport("PO0001", "ACETRAVE0001", "SOPIMPORT", "000-4100-00", "2026-12-11", "TWO", "GPSERVER", "sa", "password"));
             Assert.StartsWith("Error: ", Import.GP_GetErrorMessage());
+            Assert.Contains("The Dynamics GP Login failed", Import.GP_GetErrorMessage());
             Assert.Null(Import.GP_GetLastSOPNumber());
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Data.SqlClient;
 using OBDAVIO.MGP14.Objects;
 using OBDAVIO.MGP18.Objects;
+using OBDAVIO.SQL;
 using OBDAVIO.SQL.ODBC;
 using Xunit;
 
@@ -14,6 +15,9 @@ namespace OBDAVIO.Tests
         {
             ApplicationException Error = Assert.Throws<ApplicationException>(() => Dynamics10ODBC.GetDynamics10Connection());
 
+            Assert.Equal("The Dynamics GP Login failed", Error.Message);
+
+            Error = Assert.Throws<ApplicationException>(() => obdavioSQLMGPConnection.GetDynamics10SqlConn("GPSERVER", "sa", "password", "TWO"));
             Assert.Equal("The Dynamics GP Login failed", Error.Message);
         }
 

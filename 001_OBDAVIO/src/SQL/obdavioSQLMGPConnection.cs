@@ -27,9 +27,12 @@ namespace OBDAVIO.SQL {
 
                 Microsoft.Dexterity.GPConnection.Shutdown();
 
+                if (_gpConnect.ReturnCode != (int)Microsoft.Dexterity.GPConnection.ReturnCodeFlags.SuccessfulLogin)
+                    throw new ApplicationException("The Dynamics GP Login failed");
+
                 return sqlconn;
             } catch(Exception oEx) {
-                return null;
+                throw;
             }
         }
 

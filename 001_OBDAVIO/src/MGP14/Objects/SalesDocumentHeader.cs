@@ -218,16 +218,22 @@ namespace OBDAVIO.MGP14.Objects
                 {
                     cmd.Connection = Connection;
                     Connection.Open();
-                    if (Company != null)
-                        Connection.ChangeDatabase(Company);
-                    da = new SqlDataAdapter(cmd);
-                    using (da)
+                    try
                     {
-                        da.Fill(dt);
+                        if (Company != null)
+                            Connection.ChangeDatabase(Company);
+                        da = new SqlDataAdapter(cmd);
+                        using (da)
+                        {
+                            da.Fill(dt);
+                        }
+                        if (dt != null && dt.Rows.Count > 0)
+                            row = dt.Rows[0];
                     }
-                    if (dt != null && dt.Rows.Count > 0)
-                        row = dt.Rows[0];
-                    Connection.Close();
+                    finally
+                    {
+                        Connection.Close();
+                    }
                 }
             }
             if (row != null)
@@ -445,9 +451,17 @@ namespace OBDAVIO.MGP14.Objects
             using (cmd)
             {
                 SQLConn.Open();
-                if (Company != null)
-                    SQLConn.ChangeDatabase(Company);
-                dr = cmd.ExecuteReader();
+                try
+                {
+                    if (Company != null)
+                        SQLConn.ChangeDatabase(Company);
+                    dr = cmd.ExecuteReader(CommandBehavior.CloseConnection);
+                }
+                catch
+                {
+                    SQLConn.Close();
+                    throw;
+                }
                 using (dr)
                 {
                     while (dr.Read())
@@ -493,7 +507,7 @@ namespace OBDAVIO.MGP14.Objects
                         newline.OriginatingTaxAmount = (decimal)dr["ORTAXAMT"];
                         newline.TaxableTaxAmount = (decimal)dr["TXBTXAMT"];
                         newline.OriginatingTaxableTaxAmount = (decimal)dr["OTAXTAMT"];
-                        newline.BasedOnInvoiceTotal = (dr["BSIVCTTL"].ToString().Trim() == "0" ? true : false);
+                        newline.BasedOnInvoiceTotal = (dr["BSIVCTTL"].ToString().Trim() == "0" ? false : true);
                         newline.TradeDiscountAmount = (decimal)dr["TRDISAMT"];
                         newline.OriginatingTradeDiscountAmount = (decimal)dr["ORTDISAM"];
                         newline.DiscountAvailableSales = (decimal)dr["DISCSALE"];
@@ -549,9 +563,9 @@ namespace OBDAVIO.MGP14.Objects
                         if (!Historical)
                         {
                             newline.QtyToShip = (decimal)dr["QTYTOSHP"];
-                            newline.TransferredToShippingDocument = (dr["XFRSHDOC"].ToString().Trim() == "0" ? true : false);
+                            newline.TransferredToShippingDocument = (dr["XFRSHDOC"].ToString().Trim() == "0" ? false : true);
                         }
-                        newline.ExceptionalDemand = (dr["EXCEPTIONALDEMAND"].ToString().Trim() == "0" ? true : false);
+                        newline.ExceptionalDemand = (dr["EXCEPTIONALDEMAND"].ToString().Trim() == "0" ? false : true);
                         newline.TaxScheduleID = dr["TAXSCHID"].ToString().Trim();
                         newline.TaxScheduleSource = dr["TXSCHSRC"].ToString().Trim();
                         newline.PrimaryShipToAddress = dr["PRSTADCD"].ToString().Trim();
@@ -586,14 +600,14 @@ namespace OBDAVIO.MGP14.Objects
                         newline.ContractSerialNumber = dr["CONTSERIALNBR"].ToString().Trim();
                         if (!Historical)
                         {
-                            newline.BulkPickPrinted = (dr["BULKPICKPRNT"].ToString().Trim() == "0" ? true : false);
-                            newline.IndividualPickPrinted = (dr["INDPICKPRNT"].ToString().Trim() == "0" ? true : false);
+                            newline.BulkPickPrinted = (dr["BULKPICKPRNT"].ToString().Trim() == "0" ? false : true);
+                            newline.IndividualPickPrinted = (dr["INDPICKPRNT"].ToString().Trim() == "0" ? false : true);
                         }
-                        newline.IsLineIntraStat = (dr["ISLINEINTRA"].ToString().Trim() == "0" ? true : false);
+                        newline.IsLineIntraStat = (dr["ISLINEINTRA"].ToString().Trim() == "0" ? false : true);
                         if (!Historical)
                         {
                             newline.SOPFulfillmentBIN = dr["SOFULFILLMENTBIN"].ToString().Trim();
-                            newline.MultipleBins = (dr["MULTIPLEBINS"].ToString().Trim() == "0" ? true : false);
+                            newline.MultipleBins = (dr["MULTIPLEBINS"].ToString().Trim() == "0" ? false : true);
                         }
                         lines.Add(newline);
                     }

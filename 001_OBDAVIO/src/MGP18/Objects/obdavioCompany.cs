@@ -40,11 +40,11 @@ namespace OBDAVIO.MGP18.Objects
             // Connect.
             dbServer = obdavioSQLSMOConnection.ConnectToSQLServer(ConnectionString);
 
-            // Query.
-            companies = dbServer.Databases["DYNAMICS"].ExecuteWithResults("SELECT INTERID, CMPANYID, CMPNYNAM FROM SY01500");
-
             try
             {
+                // Query.
+                companies = dbServer.Databases["DYNAMICS"].ExecuteWithResults("SELECT INTERID, CMPANYID, CMPNYNAM FROM SY01500");
+
                 using (companies)
                 {
                     if (companies == null || companies.Tables[0].Rows.Count == 0) return null;
@@ -83,11 +83,11 @@ namespace OBDAVIO.MGP18.Objects
             // Connect.
             dbServer = obdavioSQLSMOConnection.ConnectToSQLServer(ConnectionString);
 
-            // Query.
-            company = dbServer.Databases["DYNAMICS"].ExecuteWithResults(query);
-
             try
             {
+                // Query.
+                company = dbServer.Databases["DYNAMICS"].ExecuteWithResults(query);
+
                 using (company)
                 {
                     if (company == null || company.Tables[0].Rows.Count == 0) return;
@@ -118,11 +118,11 @@ namespace OBDAVIO.MGP18.Objects
             // Connect.
             dbServer = obdavioSQLSMOConnection.ConnectToSQLServer(ConnectionString);
 
-            // Query.
-            company = dbServer.Databases["DYNAMICS"].ExecuteWithResults(query);
-
             try
             {
+                // Query.
+                company = dbServer.Databases["DYNAMICS"].ExecuteWithResults(query);
+
                 using (company)
                 {
                     if (company == null || company.Tables[0].Rows.Count == 0) return;

@@ -9,30 +9,19 @@ using Microsoft.Dexterity;
 
 namespace OBDAVIO.SQL.ODBC {
     public class Dynamics10ODBC {
-        #region Member Attributes
-
-        private static GPConnection _gpConnect;
-        private static OdbcConnection _conn;
-
-        #endregion
-
-        #region Constructors
-        static Dynamics10ODBC() {
-            Microsoft.Dexterity.GPConnection.Startup();
-                
-            _gpConnect = new GPConnection();
-            _gpConnect.Init("<registration-name>", "<registration-key>");
-
-            _conn = new OdbcConnection();
-        }
-        #endregion
-
         #region Public Functions
         public static OdbcConnection GetDynamics10Connection() {
             return GetDynamics10Connection(null);
         }
 
         public static OdbcConnection GetDynamics10Connection(string DatabaseInterID) {
+            Microsoft.Dexterity.GPConnection.Startup();
+                
+            GPConnection _gpConnect = new GPConnection();
+            _gpConnect.Init("<registration-name>", "<registration-key>");
+
+            OdbcConnection _conn = new OdbcConnection();
+
             if (DatabaseInterID != null) {
                 _conn.ConnectionString = string.Format("DATABASE={0}", DatabaseInterID);
             } else {
