@@ -39,8 +39,9 @@ namespace OBDAVIO.AlnonixInstaller.V10
                     BindCommand.ExecuteScalar();
                     SqlConn.Close();
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
+                    Installer.WriteEventLogError(String.Format("Error binding defaults and granting permissions in {0}: {1}", Company, e.Message));
                 }
                 finally
                 {
@@ -246,7 +247,7 @@ namespace OBDAVIO.AlnonixInstaller.V10
             try
             {
                 Conn.Open();
-                Out = (Int32)Command.ExecuteScalar() == 1;
+                Out = (Int32)Command.ExecuteScalar() > 0;
             }
             finally
             {

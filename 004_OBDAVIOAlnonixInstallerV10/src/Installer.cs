@@ -470,6 +470,7 @@ namespace OBDAVIO.AlnonixInstaller.V10
             }
             catch (System.Exception e)
             { }
+            if (AlnonixRegKey != null) AlnonixRegKey.Close();
 
             FileInfo DicFile = new FileInfo(InstallStructurePath + @"\modules\Copy to eEntrprs\Alnonix.cnk");
 
@@ -500,7 +501,7 @@ namespace OBDAVIO.AlnonixInstaller.V10
             {
                 try
                 {
-                    String Text = new StreamReader(file.OpenRead()).ReadToEnd();
+                    String Text = File.ReadAllText(file.FullName);
 
                     OnSubModuleStart("Drop Procedures", InstallToCompany);
                     DataAccess.WriteSQL(Text, InstallToCompany);
@@ -902,6 +903,7 @@ namespace OBDAVIO.AlnonixInstaller.V10
                                 WriteEventLogNoError(String.Format("Processing File: {0}", files[i].FullName));
                                 StreamReader Source = new StreamReader(files[i].OpenRead());
                                 String Text = Source.ReadToEnd();
+                                Source.Close();
 
                                 Text = Text.Replace("DYNAMICS.", DataAccess.SystemDB.Trim() + ".");
                                 Text = Text.Replace("[DYNAMICS]", "[" + DataAccess.SystemDB.Trim() + "]");
@@ -965,12 +967,14 @@ namespace OBDAVIO.AlnonixInstaller.V10
         {
             StreamReader Source = new StreamReader(InstallStructurePath + @"\Modules\MSTR\Add Messages.sql");
             String Text = Source.ReadToEnd();
+            Source.Close();
             try
             {
                 DataAccess.WriteSQL(Text, "MASTER");
             }
             catch (Exception e)
             {
+                WriteEventLogError(String.Format("Error writing the SQL messages to MASTER: {0}", e.Message));
             }
             finally
             {
@@ -1176,7 +1180,7 @@ namespace OBDAVIO.AlnonixInstaller.V10
             {
                 try
                 {
-                    String Text = new StreamReader(file.OpenRead()).ReadToEnd();
+                    String Text = File.ReadAllText(file.FullName);
 
                     DataAccess.WriteSQL(Text, InstallToCompany);
                     DataAccess.RemoveInstallRecord(InstallToCompany);
@@ -1426,12 +1430,13 @@ namespace OBDAVIO.AlnonixInstaller.V10
                     return;
                 }
                 else
-                    Alters = new StreamReader(file.OpenRead()).ReadToEnd();
+                    Alters = File.ReadAllText(file.FullName);
             }
 
             // Perform updates sequencially
             for (int j = 0; j < UpdatesToPerform.Length; j++)
             {
+                bool[] EverInstalledInACompany = new bool[AlnonixModules.Length];
                 // Locate upgrade files
                 DirectoryInfo ins = new DirectoryInfo(string.Format(@"{0}\Modules\Upgrade\{1}", InstallStructurePath, UpdatesToPerform[j]));
                 DirectoryInfo[] modules = ins.GetDirectories();
@@ -1440,6 +1445,8 @@ namespace OBDAVIO.AlnonixInstaller.V10
                 for (int k = 0; k < CompaniesWithAlnonix.Length; k++)
                 {
                     SetModulesCurrentState(CompaniesWithAlnonix[k]);
+                    for (int i = 0; i < AlnonixModules.Length; i++)
+                        EverInstalledInACompany[i] |= AlnonixModules[i].EverInstalled;
                     UpdateCompany(CompaniesWithAlnonix[k], modules, UpdatesToPerform[j], MajUpgrade);
                     
                     // drop ZDP's, Procs and Triggers for company
@@ -1453,6 +1460,9 @@ namespace OBDAVIO.AlnonixInstaller.V10
                         OnModuleEnd(null, null);
                     }
                 }
+                // the system database holds the tables of every module installed in any company
+                for (int i = 0; i < AlnonixModules.Length; i++)
+                    AlnonixModules[i].EverInstalled = EverInstalledInACompany[i];
                 UpdateCompany(DataAccess.SystemDB, modules, UpdatesToPerform[j], MajUpgrade);
                 // drop ZDP's, Procs and Triggers for company
                 if (j == (UpdatesToPerform.Length - 1) && MajUpgrade)
