@@ -21,7 +21,7 @@ namespace OBDAVIO.Alnonix.V14.Extensions
                 Globals.GenerateSqlConnection(Globals.Company, Globals.DSN, Globals.UserID, Globals.Password);
             }
             catch
-            { }
+            { throw; }
 
 
             using (SqlConnection lSQLConnection = Globals.SqlConnection)
@@ -59,7 +59,7 @@ namespace OBDAVIO.Alnonix.V14.Extensions
                 Globals.GenerateSqlConnection(Globals.Company, Globals.DSN, Globals.UserID, Globals.Password);
             }
             catch
-            { }
+            { throw; }
 
 
             using (SqlConnection lSQLConnection = Globals.SqlConnection)
@@ -97,7 +97,7 @@ namespace OBDAVIO.Alnonix.V14.Extensions
                 Globals.GenerateSqlConnection(Globals.Company, Globals.DSN, Globals.UserID, Globals.Password);
             }
             catch
-            { }
+            { throw; }
 
             using (SqlConnection lSQLConnection = Globals.SqlConnection)
             {

@@ -124,14 +124,20 @@ namespace OBDAVIO.Alnonix.V14.Extensions
                     lSQLCommand.Connection = SqlConnection;
                     SqlDataReader lSQLDataReader = null; 
                     lSQLCommand.Connection.Open();
-                    lSQLCommand.Connection.ChangeDatabase(Company);
-                    lSQLDataReader = lSQLCommand.ExecuteReader();
-                    using (lSQLDataReader)
+                    try
                     {
-                            if (lSQLDataReader.Read()) lReturn = true;
-                           
+                        lSQLCommand.Connection.ChangeDatabase(Company);
+                        lSQLDataReader = lSQLCommand.ExecuteReader();
+                        using (lSQLDataReader)
+                        {
+                                if (lSQLDataReader.Read()) lReturn = true;
+                               
+                        }
                     }
-                    lSQLCommand.Connection.Close();
+                    finally
+                    {
+                        lSQLCommand.Connection.Close();
+                    }
                 }
                 return lReturn; 
         }

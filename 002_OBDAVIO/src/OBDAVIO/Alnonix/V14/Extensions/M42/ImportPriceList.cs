@@ -72,6 +72,8 @@ namespace OBDAVIO.Alnonix.V14.Extensions.M42
         public bool GP_ImportPriceLists(string pFileName)
         {
             bool lvReturn = false;
+            Excel.Workbooks lWorkBooks = null;
+            Excel.Sheets lWorkSheets = null;
             try
             {
                 Globals.Error = "";
@@ -80,8 +82,10 @@ namespace OBDAVIO.Alnonix.V14.Extensions.M42
                 Columns = new List<int>();
 
                 _excelApp = new Excel.Application();
-                _excelWorkBook = _excelApp.Workbooks.Open(pFileName);
-                _excelWorkSheet = (Excel.Worksheet)_excelWorkBook.Worksheets[1];
+                lWorkBooks = _excelApp.Workbooks;
+                _excelWorkBook = lWorkBooks.Open(pFileName);
+                lWorkSheets = _excelWorkBook.Worksheets;
+                _excelWorkSheet = (Excel.Worksheet)lWorkSheets[1];
                 _excelRange = _excelWorkSheet.UsedRange;
 
                 ValidateExcelWorkSheet();
@@ -99,8 +103,11 @@ namespace OBDAVIO.Alnonix.V14.Extensions.M42
 
                 Globals.ReleaseObject(_excelRange);
                 Globals.ReleaseObject(_excelWorkSheet);
+                Globals.ReleaseObject(lWorkSheets);
                 Globals.ReleaseObject(_excelWorkBook);
+                Globals.ReleaseObject(lWorkBooks);
                 Globals.ReleaseObject(_excelApp);
+                _excelRange = null; _excelWorkSheet = null; _excelWorkBook = null; _excelApp = null;
             }
             return lvReturn;
         }
