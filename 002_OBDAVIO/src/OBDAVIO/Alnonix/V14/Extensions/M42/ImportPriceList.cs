@@ -107,7 +107,10 @@ namespace OBDAVIO.Alnonix.V14.Extensions.M42
                 Globals.ReleaseObject(_excelWorkBook);
                 Globals.ReleaseObject(lWorkBooks);
                 Globals.ReleaseObject(_excelApp);
-                _excelRange = null; _excelWorkSheet = null; _excelWorkBook = null; _excelApp = null;
+                _excelRange = null;
+                _excelWorkSheet = null;
+                _excelWorkBook = null;
+                _excelApp = null;
             }
             return lvReturn;
         }
