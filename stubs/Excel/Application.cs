@@ -1,6 +1,7 @@
-// Stand-in for Excel (Microsoft.Office.Interop.Excel), which can't run here. Compiled into 002, as Visual Studio
-// embeds Excel's interop types there (002's own Range.cs is one of them). It opens a workbook saved as CSV, as Excel
-// does: one worksheet, numbers as double, text as string, empty cells as null. Members that 002 calls only.
+// Stand-in for Excel (Microsoft.Office.Interop.Excel), which can't run here. Compiled into the extensions, as Visual
+// Studio embeds Excel's interop types there (the extensions' own Range.cs is one of them). It opens a workbook saved as
+// CSV, as Excel does: one worksheet, numbers as double, text as string, empty cells as null. Members that the
+// extensions call only.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

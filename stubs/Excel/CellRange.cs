@@ -1,4 +1,4 @@
-// Stand-in for Excel's ranges: 002's Range over a worksheet's grid of cells (see Application.cs). Read only.
+// Stand-in for Excel's ranges: the extensions' Range over a worksheet's grid of cells (see Application.cs). Read only.
 using System;
 using System.Collections;
 
@@ -50,7 +50,7 @@ namespace Microsoft.Office.Interop.Excel
         }
 
         /// <summary>
-        /// The value of the range's first cell, null when empty: 002 reads single cells only
+        /// The value of the range's first cell, null when empty: the extensions read single cells only
         /// </summary>
         public object Value2
         {
