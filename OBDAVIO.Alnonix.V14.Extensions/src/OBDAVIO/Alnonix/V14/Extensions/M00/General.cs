@@ -9,11 +9,7 @@ namespace OBDAVIO.Alnonix.V14.Extensions.M00
     {
         public string GP_GetVersionNo()
         {
-            var entryAssembly = Assembly.GetExecutingAssembly();
-            var assemblyName = entryAssembly.GetName();
-            var version = assemblyName.Version;
-
-            return version.ToString();
+            return Assembly.GetExecutingAssembly().GetName().Version.ToString();
         }
     }
 }

@@ -73,7 +73,7 @@ namespace OBDAVIO.Alnonix.V14.Extensions.M16
             SOPTransactionType SHTranType = new SOPTransactionType();
 
             taSopHdrIvcInsert hdr = new taSopHdrIvcInsert();
-            hdr.SOPTYPE = (short) 2;
+            hdr.SOPTYPE = (short) SopType.SOPOrder;
             hdr.DOCID = drIST["DOCID"].ToString().Trim();
             hdr.LOCNCODE = drIST["LOCNCODE"].ToString().Trim();
             hdr.DOCDATE = pUserDate;
@@ -129,11 +129,11 @@ namespace OBDAVIO.Alnonix.V14.Extensions.M16
                         taSopLineIvcInsert_ItemsTaSopLineIvcInsert Sop_ItemA =
                             new taSopLineIvcInsert_ItemsTaSopLineIvcInsert();
 
-                        Sop_ItemA.SOPTYPE = (short) 2;
+                        Sop_ItemA.SOPTYPE = (short) SopType.SOPOrder;
                         Sop_ItemA.SOPNUMBE = hdr.SOPNUMBE;
                         Sop_ItemA.CUSTNMBR = drISTSite["CUSTNMBR"].ToString().Trim();
                         Sop_ItemA.DOCID = hdr.DOCID;
-                        Sop_ItemA.AutoAssignBin = (short) 1;
+                        Sop_ItemA.AutoAssignBin = 1;
                         Sop_ItemA.DOCDATE = hdr.DOCDATE;
                         Sop_ItemA.ITEMNMBR = dtPOLines.Rows[iLine]["ITEMNMBR"].ToString().Trim();
                         Sop_ItemA.LOCNCODE = drIST["LOCNCODE"].ToString().Trim();

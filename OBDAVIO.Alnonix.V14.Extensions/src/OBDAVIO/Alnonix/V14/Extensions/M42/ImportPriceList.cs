@@ -140,7 +140,7 @@ namespace OBDAVIO.Alnonix.V14.Extensions.M42
 
         public string GP_GetErrorMessage()
         {
-            return OBDAVIO.Alnonix.V14.Extensions.Globals.Error; 
+            return Globals.Error; 
         }
 
         #endregion
