@@ -14,7 +14,7 @@ namespace OBDAVIO.AlnonixInstaller.V10
     static class DataAccess
     {
         internal static string SystemDB;
-        private static V10.Properties.Settings _appSettings = new OBDAVIO.AlnonixInstaller.V10.Properties.Settings();
+        private static Settings _appSettings = new Settings();
         private static string DynConnectionString = "";
         internal static string AlnonixSQLVersion = "";
         internal static string AlnonixCompanyName = "";
@@ -143,9 +143,6 @@ namespace OBDAVIO.AlnonixInstaller.V10
             EncryptedAlnonixRegKeys[2] = "";
             EncryptedAlnonixRegKeys[3] = "";
             EncryptedAlnonixRegKeys[4] = "";
-            AlnonixSQLVersion = "";
-            AlnonixCompanyName = "";
-            AlnonixNumberOfUsers = 0;
             NewInstall = false;
             try
             {

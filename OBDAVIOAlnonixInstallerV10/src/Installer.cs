@@ -257,7 +257,7 @@ namespace OBDAVIO.AlnonixInstaller.V10
             {
                 try
                 {
-                    OnCurrentActionChange(string.Format("Updating Registration details", InstallToCompany));
+                    OnCurrentActionChange("Updating Registration details");
                     DataAccess.UpdateRegistrationKeys(RegistrationCompanyName, RegistrationNumberOfUsers, EncryptedRegistrationKeys[0], EncryptedRegistrationKeys[1], EncryptedRegistrationKeys[2],
                                                         EncryptedRegistrationKeys[3], EncryptedRegistrationKeys[4], Convert.ToInt16(Versions[0]), Convert.ToInt16(Versions[1]), Convert.ToInt16(Versions[2]));
                 }
@@ -641,23 +641,23 @@ namespace OBDAVIO.AlnonixInstaller.V10
         /// <returns></returns>
         internal static String[] GetSQLODBCDrivers()
         {
-            RegistryKey AlnonixRegKey = Registry.LocalMachine.OpenSubKey(@"Software\ODBC\ODBC.INI\ODBC Data Sources");
-            if (AlnonixRegKey == null)
+            RegistryKey DataSourcesKey = Registry.LocalMachine.OpenSubKey(@"Software\ODBC\ODBC.INI\ODBC Data Sources");
+            if (DataSourcesKey == null)
             {
                 return null;
             }
 
-            if (AlnonixRegKey.ValueCount == 0)
+            if (DataSourcesKey.ValueCount == 0)
                 return null;
-            String[] Names = AlnonixRegKey.GetValueNames();
+            String[] Names = DataSourcesKey.GetValueNames();
 
 
             ArrayList Drivers = new ArrayList();
-            for (int i = 0; i < AlnonixRegKey.ValueCount; i++)
+            for (int i = 0; i < DataSourcesKey.ValueCount; i++)
             {
                 try
                 {
-                    if (AlnonixRegKey.GetValue(Names[i]).ToString().Contains("SQL"))
+                    if (DataSourcesKey.GetValue(Names[i]).ToString().Contains("SQL"))
                     {
                         Drivers.Add(Names[i].ToString());
                     }
@@ -888,10 +888,10 @@ namespace OBDAVIO.AlnonixInstaller.V10
                         break;
                 }
 
-                DirectoryInfo TablesDirectory = new DirectoryInfo(WorkingDirectory);
-                if (TablesDirectory.Exists)
+                DirectoryInfo EntityDirectory = new DirectoryInfo(WorkingDirectory);
+                if (EntityDirectory.Exists)
                 {
-                    FileInfo[] files = TablesDirectory.GetFiles();
+                    FileInfo[] files = EntityDirectory.GetFiles();
 
                     for (int i = 0; i < files.Length; i++)
                     {
