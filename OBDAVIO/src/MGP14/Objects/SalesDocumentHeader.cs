@@ -274,7 +274,7 @@ namespace OBDAVIO.MGP14.Objects
                 header.OriginatingDiscountReturned = (decimal)row["ORDISRTD"];
                 header.DiscountTakenAmount = (decimal)row["DISTKNAM"];
                 header.OriginatingDiscountTakenAmount = (decimal)row["ORDISTKN"];
-                header.DiscountPercentAmount = (decimal)int.Parse(row["DSCPCTAM"].ToString());
+                header.DiscountPercentAmount = int.Parse(row["DSCPCTAM"].ToString());
                 header.DiscountDollarAmount = (decimal)row["DSCDLRAM"];
                 header.OriginatingDiscountDollarAmount = (decimal)row["ORDDLRAT"];
                 header.DiscountAvailableTaken = (decimal)row["DISAVTKN"];
